@@ -101,8 +101,8 @@ namespace UnityEngine
 
         static void Remove(GameObject gameObject)
         {
-            gameObject.destroyed = true;
             objects.Remove(gameObject);
+            gameObject.destroyed = true;
             gameObject.components.ForEach(c => c.destroyed = true);
             foreach (Transform child in gameObject.transform)
             {
@@ -204,9 +204,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            EndFrame();
-            held.Clear();
-            up.Clear();
+            foreach (HashSet<string> keys in new[] { held, down, up, taps })
+            {
+                keys.Clear();
+            }
             axes.Clear();
         }
     }
