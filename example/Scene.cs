@@ -326,7 +326,7 @@ public class Scene
         }
     }
 
-    static string Entries(Transform list) => string.Join(", ", list.Cast<Transform>().Select((entry, i) => i + ": " + entry.GetComponent<UIInventoryItem>().itemText.text + " [icon " + entry.GetComponent<UIInventoryItem>().itemIcon.sprite + "]"));
+    static string Entries(Transform list) => string.Join(", ", list.Cast<Transform>().Select(entry => entry.GetComponent<UIInventoryItem>()).Select((entry, i) => i + ": " + entry.itemText.text + " [icon " + entry.itemIcon.sprite + "]"));
 
     static string Details(GameObject panel, Text text) => panel.activeInHierarchy ? text.text.Replace("\n", ", ") : "none";
 

@@ -128,14 +128,15 @@ namespace UnityEngine
                 }
                 body.transform.position = position;
             }
-            List<Collider> colliders = Colliders();
+            // Each box is measured once a step, not once for every pair it is in.
+            var boxes = Colliders().Select(c => (collider: c, min: c.Min, max: c.Max)).ToList();
             var now = new HashSet<(Collider, Collider)>();
-            for (int i = 0; i < colliders.Count; i++)
+            for (int i = 0; i < boxes.Count; i++)
             {
-                for (int j = i + 1; j < colliders.Count; j++)
+                for (int j = i + 1; j < boxes.Count; j++)
                 {
-                    Collider a = colliders[i], b = colliders[j];
-                    Vector3 aMin = a.Min, aMax = a.Max, bMin = b.Min, bMax = b.Max;
+                    var (a, aMin, aMax) = boxes[i];
+                    var (b, bMin, bMax) = boxes[j];
                     if ((a.isTrigger || b.isTrigger) && Enumerable.Range(0, 3).All(k => aMin[k] <= bMax[k] && bMin[k] <= aMax[k]) && now.Add((a, b)) && !touching.Contains((a, b)))
                     {
                         a.gameObject.SendMessage("OnTriggerEnter", b);
