@@ -22,6 +22,14 @@ public class CharacterPanelUI : MonoBehaviour
         UpdateStats();
     }
 
+    void OnDestroy()
+    {
+        UIEventController.OnPlayerHealthChanged -= UpdateHealth;
+        UIEventController.OnStatsChanged -= UpdateStats;
+        UIEventController.OnPlayerLeveled -= UpdateStats;
+        UIEventController.OnItemEquipped -= UpdateEquippedItem;
+    }
+
     void UpdateHealth(int currentHealth, int maxHealth)
     {
         healthBar.maxValue = maxHealth;

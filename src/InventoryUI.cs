@@ -17,6 +17,12 @@ public class InventoryUI : MonoBehaviour
         UIEventController.OnClearContainerInventory += ClearContainer;
     }
 
+    void OnDestroy()
+    {
+        UIEventController.OnItemAddedToContainerInventory -= ContainerItemAdded;
+        UIEventController.OnClearContainerInventory -= ClearContainer;
+    }
+
     public void ItemAdded(Item item)
     {
         Instantiate(itemEntry, inventoryList).GetComponent<UIInventoryItem>().SetItem(item);

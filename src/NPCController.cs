@@ -48,6 +48,7 @@ public class NPCController : MonoBehaviour
     {
         slashSound = Resources.Load<GameObject>("Sounds/SwordHit");
         block_sound = Resources.Load<GameObject>("Sounds/DefendSound");
+        swing_sound = Resources.Load<GameObject>("Sounds/Swing");
         animator = GetComponent<Animator>();
         collid = GetComponent<CapsuleCollider>();
         body = GetComponent<Rigidbody>();

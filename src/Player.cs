@@ -45,11 +45,11 @@ public class Player : MonoBehaviour
         currentStamina = maximumStamina;
         stamina_slider.maxValue = maximumStamina;
         block_sound = Resources.Load<GameObject>("Sounds/DefendSound");
-        health_slider.maxValue = HitPoints;
         // CharacterStats is built from the inspector values. HitPoints is then reset to the HP
         // stat's base value.
         characterStats = new CharacterStats(power, toughness, attackSpeed, max_health);
         HitPoints = characterStats.stats[(int)StatsDefinition.HP].BaseValue;
+        health_slider.maxValue = HitPoints;
         weapon = this.gameObject.GetComponentInChildren<WeaponScript>();
     }
 

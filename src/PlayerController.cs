@@ -104,7 +104,8 @@ public class PlayerController : MonoBehaviour
         {
             sidemovement = transform.right * _side * SideSpeed + transform.up * (-0.05f);
         }
-        transform.position += sidemovement;
+        // SideSpeed is the distance per 0.02 s physics step; Move stops at colliders.
+        charControl.Move(sidemovement * (Time.deltaTime / Time.fixedDeltaTime));
 
         // Jump height is driven by an animator curve value sampled every frame, scaled by
         // jumpCoef.

@@ -23,6 +23,11 @@ public class WorldInteraction : MonoBehaviour
         DialogAnimator = dialogPanel.GetComponent<Animator>();
     }
 
+    void OnDestroy()
+    {
+        UIEventController.OnWriteToDialogPanel -= WriteDialog;
+    }
+
     // Update is called once per frame
     private void Update()
     {

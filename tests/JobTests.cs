@@ -53,7 +53,14 @@ public class JobTests
     [Fact]
     public void Job01_MoveAndLook()
     {
-        Run("axis Mouse X 9", "axis Horizontal 1", "press Jump", "frames 1");
+        // Strafing covers the same ground at any frame rate, and stops at the chest on the right.
+        Run("axis Horizontal 1");
+        Host.Frame(0.01f);
+        Host.Frame(0.01f);
+        Assert.Equal(0.1f, Player.transform.position.x, 3);
+        Run("frames 50");
+        Assert.InRange(Player.transform.position.x, 1.05f, 1.25f);
+        Run("place Player 0 0 0", "axis Mouse X 9", "press Jump", "frames 1");
         Assert.Equal(1, Player.transform.forward.x, 3);
         Assert.Equal(-0.1f, Player.transform.position.z, 3);
         Assert.True(Animator("Player").GetBool("Jump"));
@@ -170,6 +177,11 @@ public class JobTests
         Assert.True(Animator("DialogPanel").GetBool("RevealSelf"));
         Run("frames 260");
         Assert.False(Animator("DialogPanel").GetBool("RevealSelf"));
+        // A destroyed dialog no longer hears messages.
+        UnityEngine.Object.Destroy(Player.GetComponent<WorldInteraction>());
+        Run("frames 1");
+        UIEventController.WriteTextToDialogPanel("after");
+        Assert.Equal("Character leveled up!", Get<Text>("DialogText").text);
     }
 
     [Fact]

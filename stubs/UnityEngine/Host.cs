@@ -20,6 +20,8 @@ namespace UnityEngine
 
         public static void Reset()
         {
+            // The old scene unloads: its objects are destroyed.
+            objects.Where(o => o.transform.parent == null).ToList().ForEach(Remove);
             objects.Clear();
             pending.Clear();
             invokes.Clear();
@@ -93,7 +95,7 @@ namespace UnityEngine
                 else if (obj is Component component)
                 {
                     component.gameObject.components.Remove(component);
-                    component.destroyed = true;
+                    Unload(component);
                 }
             }
             pending.Clear();
@@ -103,10 +105,20 @@ namespace UnityEngine
         {
             objects.Remove(gameObject);
             gameObject.destroyed = true;
-            gameObject.components.ForEach(c => c.destroyed = true);
+            gameObject.components.ForEach(Unload);
             foreach (Transform child in gameObject.transform)
             {
                 Remove(child.gameObject);
+            }
+        }
+
+        // A behaviour that woke hears OnDestroy when it is destroyed.
+        static void Unload(Component component)
+        {
+            component.destroyed = true;
+            if (component is Behaviour behaviour && behaviour.awoken)
+            {
+                Call(behaviour, "OnDestroy");
             }
         }
 
@@ -140,6 +152,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime;
+        public static float fixedDeltaTime = 0.02f;
         public static float time;
     }
 

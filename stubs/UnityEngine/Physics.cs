@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine, not Unity itself: every collider is a box (center, size) kept
 // level with the world; bodies fall onto the ground at y = 0; trigger colliders report the start of
-// an overlap; raycasts pass through triggers.
+// an overlap; raycasts pass through triggers; a character controller's move stops at solid colliders.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +40,19 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public bool isGrounded => transform.position.y < 0.01f;
+
+        // The move is taken back if it enters a solid collider outside this object.
+        public void Move(Vector3 motion)
+        {
+            List<Collider> before = Blocking();
+            transform.position += motion;
+            if (Blocking().Except(before).Any())
+            {
+                transform.position -= motion;
+            }
+        }
+
+        List<Collider> Blocking() => Physics.Colliders().Where(c => !c.isTrigger && c.GetComponentInParent<CharacterController>() != this && Enumerable.Range(0, 3).All(k => Min[k] <= c.Max[k] && c.Min[k] <= Max[k])).ToList();
     }
 
     public enum RigidbodyConstraints
@@ -83,7 +96,7 @@ namespace UnityEngine
     {
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        static List<Collider> Colliders() => Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+        internal static List<Collider> Colliders() => Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance);
 
