@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        List<Collider> Blocking() => Physics.Colliders().Where(c => !c.isTrigger && c.GetComponentInParent<CharacterController>() != this && Enumerable.Range(0, 3).All(k => Min[k] <= c.Max[k] && c.Min[k] <= Max[k])).ToList();
+        List<Collider> Blocking() => Physics.Colliders().Where(c => !c.isTrigger && c.GetComponentInParent<CharacterController>() != this && Physics.Overlap(Min, Max, c.Min, c.Max)).ToList();
     }
 
     public enum RigidbodyConstraints
@@ -95,6 +95,8 @@ namespace UnityEngine
     public static class Physics
     {
         internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        internal static bool Overlap(Vector3 aMin, Vector3 aMax, Vector3 bMin, Vector3 bMax) => Enumerable.Range(0, 3).All(k => aMin[k] <= bMax[k] && bMin[k] <= aMax[k]);
 
         internal static List<Collider> Colliders() => Host.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
 
@@ -150,7 +152,7 @@ namespace UnityEngine
                 {
                     var (a, aMin, aMax) = boxes[i];
                     var (b, bMin, bMax) = boxes[j];
-                    if ((a.isTrigger || b.isTrigger) && Enumerable.Range(0, 3).All(k => aMin[k] <= bMax[k] && bMin[k] <= aMax[k]) && now.Add((a, b)) && !touching.Contains((a, b)))
+                    if ((a.isTrigger || b.isTrigger) && Overlap(aMin, aMax, bMin, bMax) && now.Add((a, b)) && !touching.Contains((a, b)))
                     {
                         a.gameObject.SendMessage("OnTriggerEnter", b);
                         b.gameObject.SendMessage("OnTriggerEnter", a);
