@@ -23,10 +23,10 @@ public class PlayerConsumableController : MonoBehaviour
 
     void Heal(Item item)
     {
-        // ItemModifier is a percentage of stats[3]'s base value, truncated by integer division.
+        // ItemModifier is a percentage of the HP stat's base value, truncated by integer division.
         // For example, with a base of 100, a modifier of 25 and 90 HP, the heal is capped at 10.
-        int heal_amount = (player.characterStats.stats[3].BaseValue * item.ItemModifier) / 100;
-        int missing_hp = (player.characterStats.stats[3].BaseValue - player.HitPoints);
+        int heal_amount = (player.characterStats.stats[(int)StatsDefinition.HP].BaseValue * item.ItemModifier) / 100;
+        int missing_hp = (player.characterStats.stats[(int)StatsDefinition.HP].BaseValue - player.HitPoints);
 
         if(heal_amount > missing_hp)
         {
