@@ -44,7 +44,7 @@ public class WeaponScript : MonoBehaviour {
             int force = 500;
             // The clone is spawned where the template sits. Its collider is switched on and its
             // constraints are lifted so it can fly and hit.
-            var clone = (GameObject)Instantiate(arrow, arrow.transform.position, arrow.transform.rotation);
+            var clone = Instantiate(arrow, arrow.transform.position, arrow.transform.rotation);
             clone.transform.localScale = new Vector3(0.02f, 0.3f, 0.02f);
             clone.GetComponent<Collider>().enabled = true;
             Rigidbody rb = clone.GetComponent<Rigidbody>();
