@@ -11,9 +11,7 @@ public class DestroySoundAfterPlaying : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        AudioSource audio = GetComponent<AudioSource>();
-        AudioClip clip = audio.clip;
-        totalTime = clip.length;
+        totalTime = GetComponent<AudioSource>().clip.length;
     }
 
     // Update is called once per frame
