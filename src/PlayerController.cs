@@ -63,7 +63,7 @@ public class PlayerController : MonoBehaviour
             player.stamina_slider.value = player.currentStamina;
         }
         // Releasing Shift or running dry resets the multiplier; below 10 stamina the latch locks
-        // sprint until line 47 reopens it.
+        // sprint until the check at the top of Update reopens it.
         if (!Input.GetKey(KeyCode.LeftShift) || player.currentStamina <= 0)
         {
             if (player.currentStamina < 10)
