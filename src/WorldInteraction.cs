@@ -13,7 +13,7 @@ public class WorldInteraction : MonoBehaviour
     public Text dialogText;
     private Animator DialogAnimator;
     private bool interacting;
-    private GameObject object_tmp;
+    private GameObject highlighted_object;
     private RaycastHit hit_info;
 
     // Use this for initialization
@@ -37,26 +37,26 @@ public class WorldInteraction : MonoBehaviour
 
             Debug.DrawLine(ray.origin, hit_info.point);
 
-            GameObject tmp_object_hit = hit_info.collider.gameObject;
+            GameObject object_hit = hit_info.collider.gameObject;
             // When the ray moves to a different object, the previous one's highlight is switched
             // off first.
-            if (interacting && tmp_object_hit != object_tmp)
+            if (interacting && object_hit != highlighted_object)
             {
                 interacting = false;
-                if (object_tmp != null)
+                if (highlighted_object != null)
                 {
-                    object_tmp.GetComponent<Interactable>().PlayAnimation(false);
+                    highlighted_object.GetComponent<Interactable>().PlayAnimation(false);
 
                 }
 
-                object_tmp = null;
+                highlighted_object = null;
             }
 
             // Only objects tagged "Interactable" are highlighted; each needs an Interactable
             // component.
-            if (tmp_object_hit.tag == "Interactable")
+            if (object_hit.tag == "Interactable")
             {
-                InteractWithInteractable(tmp_object_hit);
+                InteractWithInteractable(object_hit);
             }
         }
         else
@@ -71,8 +71,8 @@ public class WorldInteraction : MonoBehaviour
     private void InteractWithInteractable(GameObject interacted_object)
     {
         interacting = true;
-        object_tmp = interacted_object;
-        object_tmp.GetComponent<Interactable>().PlayAnimation(true);
+        highlighted_object = interacted_object;
+        highlighted_object.GetComponent<Interactable>().PlayAnimation(true);
 
         // Clicks over UI elements are ignored so menu clicks do not trigger world objects.
         if (Input.GetMouseButtonDown(0) && !EventSystem.current.IsPointerOverGameObject())
@@ -85,12 +85,12 @@ public class WorldInteraction : MonoBehaviour
     {
         interacting = false;
 
-        if (object_tmp != null)
+        if (highlighted_object != null)
         {
-            object_tmp.GetComponent<Interactable>().PlayAnimation(false);
+            highlighted_object.GetComponent<Interactable>().PlayAnimation(false);
         }
 
-        object_tmp = null;
+        highlighted_object = null;
     }
 
     private void WriteDialog(string text)
